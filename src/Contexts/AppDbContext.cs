@@ -1,5 +1,6 @@
 using Microsoft.EntityFrameworkCore;
 using RevenueDataExchange.WebApi.Entities;
+using RevenueDataExchange.WebApi.Model;
 
 namespace RevenueDataExchange.WebApi.Contexts
 {
@@ -16,10 +17,14 @@ namespace RevenueDataExchange.WebApi.Contexts
         public virtual DbSet<ExternalPaymentLog> ExternalPaymentLogs { get; set; }
         public virtual DbSet<ApplicationEncryptionKey> ApplicationEncryptionKeys { get; set; }
         public virtual DbSet<UserRefreshTokens> RefreshTokens { get; set; }
+        public virtual DbSet<ClientCredentials> ClientCredentials { get; set; }
+        public virtual DbSet<ApplicationProfiles> ApplicationProfiles { get; set; }
 
 
         protected override void OnModelCreating(ModelBuilder modelBuilder)
         {
+            modelBuilder.Entity<ClientCredentials>().HasNoKey().ToTable(nameof(ClientCredentials));
+
             modelBuilder.Entity<ApplicationEncryptionKey>()
                 .HasKey(e => e.Id);
             // The typed id is stored as its underlying Value column. Reads wrap that value back

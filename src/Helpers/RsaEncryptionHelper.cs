@@ -123,7 +123,7 @@ namespace RevenueDataExchange.WebApi.Helpers
     /// Wraps the RSA and AES services and logs failures; every method except key generation and
     /// package preparation rethrows as CryptographicException.
     /// </summary>
-    public class RsaEncryptionHelper : IRsaEncryptionHelper
+    public class RsaEncryptionHelper : IRsaEncryptionHelper, Interface.Encryptions.IRsaAesEncryptionHelper
     {
         private readonly IRsaEncryption _rsaEncryption;
         private readonly IAesEncryption _aesEncryption;
@@ -144,6 +144,17 @@ namespace RevenueDataExchange.WebApi.Helpers
         private (string Key, string Iv) GenerateKeyAndIv()
         {
             return _aesEncryption.GenerateKeyAndIv();
+        }
+
+        (string PrivateKey, string PublicKey) Interface.Encryptions.IRsaAesEncryptionHelper.GenerateRsaKeyPair()
+        {
+            var (publicKey, privateKey) = _rsaEncryption.GenerateKeys();
+            return (privateKey, publicKey);
+        }
+
+        (string Key, string IV) Interface.Encryptions.IRsaAesEncryptionHelper.GenerateNewAesKeyAndIv()
+        {
+            return GenerateKeyAndIv();
         }
         /// <summary>
         /// Returns null rather than throwing when key generation or RSA wrapping fails, so callers

@@ -2,7 +2,6 @@ using AutoMapper;
 using Microsoft.Extensions.Options;
 using RevenueDataExchange.WebApi.Entities;
 using RevenueDataExchange.WebApi.Interface.Encryptions;
-using RevenueDataExchange.WebApi.Persistence.Context;
 using Microsoft.EntityFrameworkCore;
 
 namespace RevenueDataExchange.WebApi.Interface

@@ -3,7 +3,6 @@ using Microsoft.EntityFrameworkCore;
 using RevenueDataExchange.WebApi.Entities;
 using RevenueDataExchange.WebApi.Helpers;
 using RevenueDataExchange.WebApi.Model;
-using RevenueDataExchange.WebApi.Persistence.Context;
 using System.Net;
 
 namespace RevenueDataExchange.WebApi.Interface

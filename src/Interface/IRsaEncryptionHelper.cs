@@ -1,4 +1,5 @@
 using RevenueDataExchange.WebApi.Helpers;
+using RevenueDataExchange.WebApi.Helpers.Encryptions;
 
 namespace RevenueDataExchange.WebApi.Interface
 {

@@ -7,15 +7,12 @@ using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
 using RevenueDataExchange.WebApi.Constants;
 using RevenueDataExchange.WebApi.Dtos;
-using RevenueDataExchange.WebApi.Enums;
 using RevenueDataExchange.WebApi.Entities;
 using RevenueDataExchange.WebApi.Helpers;
 using RevenueDataExchange.WebApi.Helpers.Encryptions;
 using RevenueDataExchange.WebApi.Interface.Encryptions;
 using RevenueDataExchange.WebApi.Model;
 using RevenueDataExchange.WebApi.Model.Responses;
-using RevenueDataExchange.WebApi.Persistence;
-using RevenueDataExchange.WebApi.Persistence.Context;
 using RevenueDataExchange.WebApi.TokenGenerations;
 
 namespace RevenueDataExchange.WebApi.Interface

@@ -14,6 +14,10 @@ public class AuthenticationRequest
 
 public class AuthenticationResponse
 {
+	public string Id { get; set; } = string.Empty;
+	public string Email { get; set; } = string.Empty;
+	public string IPV6SingleAddress { get; set; } = string.Empty;
+	public List<string> Roles { get; set; } = new();
 	public string UserName { get; set; } = string.Empty;
 	public DateTime? TokenExpiryTime { get; set; }
 	public string AuthKey { get; set; } = string.Empty;

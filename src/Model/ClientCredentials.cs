@@ -15,6 +15,8 @@ public class ClientCredentials
     public string? MethodName { get; set; } = null;
     public string? ServiceUrl { get; set; } = null;
     public string? UserName { get; set; } = null;
+    public string? Password { get; set; } = null;
+    public string? EmailAddress { get; set; } = null;
     public bool IsActive { get; set; }
     public bool InternalTokenRequired { get; set; }
     public string? ExternalApiName { get; set; } = null;

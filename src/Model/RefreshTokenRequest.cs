@@ -7,6 +7,7 @@ namespace RevenueDataExchange.WebApi.Model
     /// </summary>
     public class RefreshTokenRequest
     {
+        public string UserName { get; set; }
         public string AuthKey { get; set; }
         public string RefreshToken { get; set; }
     }

@@ -47,7 +47,7 @@ namespace RevenueDataExchange.WebApi.Services
             try
             {
 
-                var remoteClientChecks = (await _context.ClientCredentials.ToListAsync()).Where(a => a.Username!.Trim() == request.UserName.Trim()).FirstOrDefault();
+                var remoteClientChecks = (await _context.ClientCredentials.ToListAsync()).Where(a => a.UserName!.Trim() == request.UserName.Trim()).FirstOrDefault();
 
                 var applicationProfiles = await _context.ApplicationProfiles.FirstOrDefaultAsync(a => a.Username == request.UserName && a.IsActive);
 
@@ -80,7 +80,7 @@ namespace RevenueDataExchange.WebApi.Services
                     IPV6SingleAddress = ipAddress,
                     Roles = new List<string> { "User" },
                     IsVerified = true,
-                    Token = tokenResult.Token.ToJwtString(),
+                    AuthKey = tokenResult.Token.ToJwtString(),
                     RefreshToken = refreshTokenResult.Token.ToJwtString()
                 };
 
@@ -104,14 +104,14 @@ namespace RevenueDataExchange.WebApi.Services
             {
 
                 var remoteClientChecks = (await _context.ClientCredentials.ToListAsync())
-                    .Where(a => a.Username!.Trim() == request.UserName.Trim())
+                    .Where(a => a.UserName!.Trim() == request.UserName.Trim())
                     .FirstOrDefault();
 
 
                 if (remoteClientChecks is null)
                     throw new KeyNotFoundException($"Application [{request.UserName}] Not Found");
 
-                if (remoteClientChecks.Username!.Trim() != request.UserName.Trim())
+                if (remoteClientChecks.UserName!.Trim() != request.UserName.Trim())
                     throw new Exception($"Sorry! User Was Not Allowed [{request.UserName}] To Process");
 
                 if (remoteClientChecks.IsActive == false)
@@ -121,8 +121,8 @@ namespace RevenueDataExchange.WebApi.Services
 
                 var authenticationModel = new AuthenticationRefreshTokenResponse
                 {
-                    Token = tokenResult.Token.ToJwtString(),
-                    ExpirationTime = _jwtSettings.TokenExpirationInMinutes.ToString()
+                    AuthKey = tokenResult.Token.ToJwtString(),
+                    Expiration = tokenResult.Token.ValidTo
                 };
 
                 return new Response<AuthenticationRefreshTokenResponse>(authenticationModel, enums.Successful)

@@ -84,9 +84,9 @@ namespace RevenueDataExchange.WebApi.Services
 
                 foreach (var userAccount in clientAccountChecks)
                 {
-                    if (String.IsNullOrEmpty(userAccount.IPV6SingleAddress.Trim()) == false)
+                    if (String.IsNullOrEmpty(userAccount.IPAddress.Trim()) == false)
                     {
-                        var newAllowedIP = userAccount.IPV6SingleAddress.ToString().Split(';').ToList();
+                        var newAllowedIP = userAccount.IPAddress.ToString().Split(';').ToList();
 
                         var CheckAccessStatus = newAllowedIP.Where(x => x == ipAddress).Count();
 

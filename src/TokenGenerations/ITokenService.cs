@@ -9,6 +9,7 @@ using RevenueDataExchange.WebApi.Entities;
 using RevenueDataExchange.WebApi.Helpers;
 using RevenueDataExchange.WebApi.Helpers.Encryptions;
 using RevenueDataExchange.WebApi.Interface;
+using RevenueDataExchange.WebApi.Model;
 using System.IdentityModel.Tokens.Jwt;
 using System.Security.Claims;
 using System.Security.Cryptography;
@@ -18,6 +19,15 @@ namespace RevenueDataExchange.WebApi.TokenGenerations
 {
     public interface ITokenService
     {
+        /// <summary>
+        /// Signs a token of the given category for the user who signs in.
+        /// </summary>
+        TokenResponse GenerateToken(AuthenticationRequest request, TokenCategories category);
+        /// <summary>
+        /// Signs a token of the given category once the request's refresh token is proved to be
+        /// one this program signed, unexpired, for the same user; throws otherwise.
+        /// </summary>
+        TokenResponse GenerateToken(RefreshTokenRequest request, TokenCategories category);
         Task<TokenResponse> GenerateTokensAsync(Authentication user, string ipAddress);
         Task<TokenResponse> RefreshTokenAsync(RefreshTokenRequest request, string ipAddress);
         /// <summary>

@@ -1,7 +1,6 @@
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
-using RevenueDataExchange.WebApi.Exceptions;
 using RevenueDataExchange.WebApi.Helpers;
 using RevenueDataExchange.WebApi.Helpers.Encryptions;
 using RevenueDataExchange.WebApi.Model;

@@ -1,0 +1,9 @@
+namespace RevenueDataExchange.WebApi.Helpers
+{
+    public enum enums
+    {
+        Successful,
+        UnSuccessful,
+        NoError
+    }
+}
