@@ -1,5 +1,6 @@
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Filters;
+using RevenueDataExchange.WebApi.Helpers;
 
 namespace RevenueDataExchange.WebApi.Filters
 {
@@ -18,7 +19,7 @@ namespace RevenueDataExchange.WebApi.Filters
 
             if (RequiredHeaders.Any(name => string.IsNullOrWhiteSpace(headers[name].FirstOrDefault())))
             {
-                context.Result = new UnauthorizedObjectResult("Missing MerchantCode, SecretKey or AccessKey header.");
+                context.Result = new UnauthorizedObjectResult(new Response<object>("Missing MerchantCode, SecretKey or AccessKey header."));
             }
         }
     }
