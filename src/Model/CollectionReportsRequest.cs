@@ -1,6 +1,7 @@
 namespace RevenueDataExchange.WebApi.Model;
 
 using System.ComponentModel.DataAnnotations;
+using System.Text.Json.Serialization;
 
 /// <summary>
 /// One payment notification line inside a collection report.
@@ -16,10 +17,10 @@ public class CollectionReportsRequest
     [Required]
     public string? PaymentRefNumber { get; set; }
 
-    [Required]
+    [Required, JsonRequired]
     public DateTime PaymentDate { get; set; }
 
-    [Required]
+    [Required, JsonRequired]
     public decimal AmountPaid { get; set; }
 
     [Required]

@@ -8,9 +8,8 @@ public class ExternalPaymentLogDto
     public string InitializeResponseCode { get; set; }
     public string VerifyResponseCode { get; set; }
     /// <summary>
-    /// Recomputed from DateTime.UtcNow on every read, so it reflects the read time, not the
-    /// creation time.
+    /// Set once, when the log entry is created.
     /// </summary>
-    public DateTime CreatedOn => DateTime.UtcNow;
+    public DateTime CreatedOn { get; set; } = DateTime.UtcNow;
     public string CreatedBy { get; set; }
 }

@@ -63,7 +63,7 @@ namespace RevenueDataExchange.WebApi.Services
                 if (!(bool)expired.Item1)
                     throw new Exception(expired.Item2);
 
-                if (remoteClientChecks.Password != request.Password)
+                if (!EncryptionHelper.CheckPassword(request.Password, remoteClientChecks.Password))
                     throw new Exception("Invalid Credentials!");
 
                 await _iApplicationEncryptionKey.GetActiveEncryptionKey(applicationProfiles.ClientCode ?? "");

@@ -126,9 +126,9 @@ namespace RevenueDataExchange.WebApi.Services
                 id: ApplicationEncryptionKeyId.New(),
                 createdAt: DateTime.UtcNow,
                 externalApiCode: externalApiCode,
-                externalApiName: currentActive.ExternalApiName,
-                publicKey: publicKey ?? currentActive.PublicKey,
-                privateKey: privateKey ?? currentActive.PrivateKey,
+                externalApiName: currentActive?.ExternalApiName ?? string.Empty,
+                publicKey: publicKey ?? currentActive?.PublicKey,
+                privateKey: privateKey ?? currentActive?.PrivateKey,
                 isRevoked: false,
                 expiresAt: DateTime.UtcNow.AddMonths(_appSettings.EncryptionKeyExpires),
                 revokedAt: null,
@@ -142,7 +142,7 @@ namespace RevenueDataExchange.WebApi.Services
 
             await _context.Set<ApplicationEncryptionKey>().AddAsync(encryptionKey, cancellationToken);
 
-            return currentActive;
+            return encryptionKey;
         }
 
         public async Task<bool> DoPrivatePublicKeyRotation(string externalApiCode, string externalApiName, string currentVersion)

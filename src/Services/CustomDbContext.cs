@@ -50,10 +50,11 @@ namespace RevenueDataExchange.WebApi.Services
                 return remoteIpAddress.MapToIPv4(); // Convert IPv6-mapped IPv4 to IPv4
             }
 
-            // Alternatively, use X-Forwarded-For header for load-balanced environments or proxies
+            // Alternatively, use X-Forwarded-For header for load-balanced environments or proxies;
+            // only a proxy on this machine (a loopback caller) is trusted to set it
             var forwardedHeader = context.HttpContext?.Request.Headers["X-Forwarded-For"].FirstOrDefault();
 
-            if (!string.IsNullOrEmpty(forwardedHeader))
+            if (!string.IsNullOrEmpty(forwardedHeader) && IPAddress.IsLoopback(remoteIpAddress))
             {
                 // Forwarded header can contain multiple IPs, so we split and check for valid IPv4
                 var ipAddresses = forwardedHeader.Split(',', StringSplitOptions.RemoveEmptyEntries);
@@ -90,7 +91,7 @@ namespace RevenueDataExchange.WebApi.Services
 
                         var CheckAccessStatus = newAllowedIP.Where(x => x == ipAddress).Count();
 
-                        if (CheckAccessStatus == 0) return new Response<List<ClientCredentials>>($"API Access Refused From This IP Address: [{ipAddress}]", enums.UnSuccessful);
+                        if (CheckAccessStatus == 0) continue;
 
                         if (userAccount.MethodName == "checkAccountStatus")
                         {

@@ -94,16 +94,20 @@ public sealed class ApiFixture : IAsyncLifetime
     private async Task SeedAsync()
     {
         const string client = "INSERT INTO ClientCredentials (UserName, Password, EmailAddress, IsActive, MethodName, IPAddress, ServiceUrl, PlatFormCode, ExternalApiCode, ExternalApiName, InternalTokenRequired) "
-            + "VALUES (@user, @password, 'it@agency.example', @active, 'checkAccountStatus', '127.0.0.1', @url, 'DEMO', 'DEMO-API', 'DemoAgency', 0)";
+            + "VALUES (@user, @password, 'it@agency.example', @active, 'checkAccountStatus', @ip, @url, 'DEMO', 'DEMO-API', 'DemoAgency', 0)";
         const string profile = "INSERT INTO ApplicationProfiles (Username, ClientCode, IsActive, ExpiryDate) VALUES (@user, 'DEMO-API', 1, @expiry)";
 
-        foreach (var (user, active, expiry) in new (string, bool, DateTime?)[]
+        foreach (var (user, active, expiry, ip) in new (string, bool, DateTime?, string)[]
                  {
-                     ("demo-agency", true, DateTime.UtcNow.AddYears(1)), ("inactive-agency", false, DateTime.UtcNow.AddYears(1)),
-                     ("expired-agency", true, DateTime.UtcNow.AddDays(-1)), ("noprofile-agency", true, null)
+                     ("demo-agency", true, DateTime.UtcNow.AddYears(1), "127.0.0.1"), ("inactive-agency", false, DateTime.UtcNow.AddYears(1), "127.0.0.1"),
+                     ("expired-agency", true, DateTime.UtcNow.AddDays(-1), "127.0.0.1"), ("noprofile-agency", true, null, "127.0.0.1"),
+                     ("other-agency", true, null, "198.51.100.7")
                  })
         {
-            await ExecuteAsync(client, parameters: new() { ["@user"] = user, ["@password"] = Password, ["@active"] = active, ["@url"] = StubUrl });
+            await ExecuteAsync(client, parameters: new()
+            {
+                ["@user"] = user, ["@password"] = EncryptionHelper.HashPassword(Password), ["@active"] = active, ["@url"] = StubUrl, ["@ip"] = ip
+            });
             if (expiry is not null)
                 await ExecuteAsync(profile, parameters: new() { ["@user"] = user, ["@expiry"] = expiry });
         }

@@ -28,6 +28,10 @@ public class CollectionTests(ApiFixture api)
         Assert.Equal(HttpStatusCode.OK, status);
         Assert.Equal(new[] { "00", "02" }, StatusCodes(first));
         Assert.Equal(new[] { "01", "02" }, StatusCodes(again));
+
+        var withoutAmount = JsonSerializer.SerializeToNode(ApiFixture.Payment("PR-" + Guid.NewGuid()))!.AsObject();
+        withoutAmount.Remove("amountPaid");
+        Assert.Equal(HttpStatusCode.BadRequest, (await api.PostAsync("int/payment-notification", ApiFixture.Report(withoutAmount))).Status);
     }
 
     [Fact]

@@ -1,4 +1,5 @@
 using System.Net;
+using Microsoft.AspNetCore.Http;
 using RevenueDataExchange.WebApi.Interface;
 
 namespace RevenueDataExchange.WebApi.Tests;
@@ -51,11 +52,28 @@ public class ListTests(ApiFixture api)
     }
 
     [Fact]
-    public async Task Service_RefusesACallerWhoseAddressIsNotInItsRow()
+    public async Task Service_AnswersOnlyAnAddressThatAnActiveRowLists()
     {
-        var response = await api.Service<IServiceManager>().GetStateListAsync("192.0.2.10");
+        var manager = api.Service<IServiceManager>();
+        var response = await manager.GetStateListAsync("192.0.2.10");
 
+        Assert.True((await manager.GetStateListAsync("198.51.100.7")).Succeeded);
         Assert.False(response.Succeeded);
-        Assert.Equal("API Access Refused From This IP Address: [192.0.2.10]", response.Message);
+        Assert.StartsWith("External API Access Refused From This IP Address: [192.0.2.10]", response.Message);
+    }
+
+    [Fact]
+    public void RemoteAddress_TakesTheForwardedHeaderOnlyFromAProxyOnThisMachine()
+    {
+        IPAddress RemoteAddress(string caller)
+        {
+            var context = new DefaultHttpContext();
+            context.Connection.RemoteIpAddress = IPAddress.Parse(caller);
+            context.Request.Headers["X-Forwarded-For"] = "198.51.100.7";
+            return api.Service<ICustomDbContext>().GetRemoteIPAddress(new HttpContextAccessor { HttpContext = context });
+        }
+
+        Assert.Equal(IPAddress.Parse("198.51.100.7"), RemoteAddress("::1"));
+        Assert.Equal(IPAddress.Parse("2001:db8::5"), RemoteAddress("2001:db8::5"));
     }
 }
