@@ -15,7 +15,7 @@ namespace RevenueDataExchange.WebApi.Entities
 
         public ApplicationEncryptionKey(ApplicationEncryptionKeyId id, DateTime createdAt, string externalApiCode, string externalApiName,
             string publicKey, string privateKey, bool isRevoked, DateTime? expiresAt, DateTime? revokedAt, string sharedKey,
-            string version, string merchantCode, string aESKey, string aESIv) : base(id)
+            string version, string merchantCode, string aesKey, string aesIv) : base(id)
         {
             CreatedAt = createdAt;
             ExternalApiCode = externalApiCode;
@@ -28,8 +28,8 @@ namespace RevenueDataExchange.WebApi.Entities
             SharedKey = sharedKey;
             Version = version;
             MerchantCode = merchantCode;
-            AESKey = aESKey;
-            AESIv = aESIv;
+            AESKey = aesKey;
+            AESIv = aesIv;
         }
 
         public string ExternalApiCode { get; set; } = string.Empty;

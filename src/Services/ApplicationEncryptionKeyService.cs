@@ -30,43 +30,39 @@ namespace RevenueDataExchange.WebApi.Services
 
         public async Task<ApplicationEncryptionKey?> GetActiveEncryptionKey(string externalApiCode, CancellationToken cancellationToken = default)
         {
-            var key = await _context.ApplicationEncryptionKeys
+            return await _context.ApplicationEncryptionKeys
                 .Where(k => k.ExternalApiCode == externalApiCode && !k.IsRevoked)
                 .OrderByDescending(k => k.CreatedAt)
                 .FirstOrDefaultAsync(cancellationToken);
-
-            return key;
         }
 
         public async Task<List<ApplicationEncryptionKey>> GetAllActiveEncryptionKey(CancellationToken cancellationToken = default)
         {
-            var key = await _context.Set<ApplicationEncryptionKey>()
+            return await _context.Set<ApplicationEncryptionKey>()
                 .Where(k => !k.IsRevoked)
                 .OrderByDescending(k => k.CreatedAt)
                 .ToListAsync(cancellationToken);
-
-            return key;
         }
 
         public async Task<ApplicationEncryptionKey> StoreEncryptionKey(string externalApiCode, string externalApiName,
                                                   string publicKey, string privateKey,
                                                   string version,
-                                                  string encryptedAESKey, string aESIv, CancellationToken cancellationToken = default)
+                                                  string encryptedAesKey, string encryptedAesIv, CancellationToken cancellationToken = default)
         {
             // Deactivate existing keys
-            var activeLogonCredentials = await _context.Set<ApplicationEncryptionKey>()
+            var currentActive = await _context.Set<ApplicationEncryptionKey>()
                                         .AsNoTracking()
                                         .FirstOrDefaultAsync(m => m.ExternalApiCode == externalApiCode && !m.IsRevoked, cancellationToken);
 
-            if (activeLogonCredentials is not null)
+            if (currentActive is not null)
             {
                 // Before making any other database calls or operations do this first
-                _context.Database.ExecuteSqlInterpolated($"UPDATE ApplicationEncryptionKey SET IsRevoked = {"1"}, LastUpdatedAt = {DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss.fffffff")}, LastUpdatedBy = {externalApiName} WHERE Id = {activeLogonCredentials.Id.Value.ToString()}");
+                _context.Database.ExecuteSqlInterpolated($"UPDATE ApplicationEncryptionKey SET IsRevoked = {"1"}, LastUpdatedAt = {DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss.fffffff")}, LastUpdatedBy = {externalApiName} WHERE Id = {currentActive.Id.Value.ToString()}");
 
 
-                version = version ?? activeLogonCredentials.Version;
+                version = version ?? currentActive.Version;
 
-                publicKey = publicKey ?? activeLogonCredentials.PublicKey;
+                publicKey = publicKey ?? currentActive.PublicKey;
             }
 
             if (string.IsNullOrWhiteSpace(version))
@@ -85,8 +81,8 @@ namespace RevenueDataExchange.WebApi.Services
                 sharedKey: string.Empty,
                 version: version,
                 merchantCode: _appSettings.MerchantCode,
-                aESKey: encryptedAESKey,
-                aESIv: aESIv
+                aesKey: encryptedAesKey,
+                aesIv: encryptedAesIv
             )
             { CreatedBy = "System Application" };
 
@@ -100,8 +96,8 @@ namespace RevenueDataExchange.WebApi.Services
                                                                   string? privateKey,
                                                                   string version,
                                                                   DateTime? expiresAt,
-                                                                  bool isRevoked,
-                                                                  string encryptedAESKey, string encryptedAesIv,
+                                                                  bool isActive,
+                                                                  string encryptedAesKey, string encryptedAesIv,
                                                                   CancellationToken cancellationToken = default)
         {
             var currentActive = await _context.Set<ApplicationEncryptionKey>()
@@ -134,9 +130,9 @@ namespace RevenueDataExchange.WebApi.Services
                 revokedAt: null,
                 sharedKey: string.Empty,
                 version: version,
-                merchantCode: (_appSettings.MerchantCode),
-                aESKey: encryptedAESKey,
-                aESIv: (encryptedAesIv)
+                merchantCode: _appSettings.MerchantCode,
+                aesKey: encryptedAesKey,
+                aesIv: encryptedAesIv
             )
             { CreatedBy = "System Application" };
 
@@ -147,9 +143,9 @@ namespace RevenueDataExchange.WebApi.Services
 
         public async Task<bool> DoPrivatePublicKeyRotation(string externalApiCode, string externalApiName, string currentVersion)
         {
-            var (rsaPublicKey, rsaPrivateKey) = _iRsaAesEncryptionHelper.GenerateRsaKeyPair();
+            var (rsaPrivateKey, rsaPublicKey) = _iRsaAesEncryptionHelper.GenerateRsaKeyPair();
 
-            AESClientPackage newAesPackage = _iRsaAesEncryptionHelper.PrepareAesClientPackage(rsaPrivateKey, rsaPublicKey);
+            AESClientPackage newAesPackage = _iRsaAesEncryptionHelper.PrepareAesClientPackage(rsaPublicKey, rsaPrivateKey);
 
             if (newAesPackage != null)
             {
