@@ -71,9 +71,9 @@ namespace RevenueDataExchange.WebApi.Controllers.v1
         }
 
         [HttpPost("refresh-authKey")]
-        [ProducesResponseType(200)]
-        [ProducesResponseType(400)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status400BadRequest)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> RefreshAuthenticationAsync(RefreshTokenRequest request)
         {
             if (request == null)
@@ -105,9 +105,9 @@ namespace RevenueDataExchange.WebApi.Controllers.v1
 
         [HttpGet("get-state-lists")]
         [Authorize(AuthenticationSchemes = "Bearer")] // Authenticated User can use this endpoint
-        [ProducesResponseType(200)]
-        [ProducesResponseType(400)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status400BadRequest)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> GetStateListAsync()
         {
             var remoteIP = GetRemoteIPAddress(_httpContextAccessor);
@@ -133,9 +133,9 @@ namespace RevenueDataExchange.WebApi.Controllers.v1
 
         [HttpGet("get-lga-lists")]
         [Authorize(AuthenticationSchemes = "Bearer")] // Authenticated User can use this endpoint
-        [ProducesResponseType(200)]
-        [ProducesResponseType(400)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status400BadRequest)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> GetAllLgaListByStateIdAsync(int stateId)
         {
             if (stateId <= 0)
@@ -165,9 +165,9 @@ namespace RevenueDataExchange.WebApi.Controllers.v1
 
 
         [HttpGet("int/get-lga-lists-test-sample")]
-        [ProducesResponseType(200)]
-        [ProducesResponseType(400)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status400BadRequest)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> GetAllLgaListByStateIdTestAsync(int stateId)
         {
             if (stateId <= 0)
@@ -197,9 +197,9 @@ namespace RevenueDataExchange.WebApi.Controllers.v1
 
         [HttpGet("get-gender-lists")]
         [Authorize(AuthenticationSchemes = "Bearer")] // Authenticated User can use this endpoint
-        [ProducesResponseType(200)]
-        [ProducesResponseType(400)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status400BadRequest)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> GetGenderListAsync()
         {
             var remoteIP = GetRemoteIPAddress(_httpContextAccessor);
@@ -225,9 +225,9 @@ namespace RevenueDataExchange.WebApi.Controllers.v1
 
         [HttpGet("get-maritalStatus-lists")]
         [Authorize(AuthenticationSchemes = "Bearer")] // Authenticated User can use this endpoint
-        [ProducesResponseType(200)]
-        [ProducesResponseType(400)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status400BadRequest)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> GetMaritalStatusListAsync()
         {
             var remoteIP = GetRemoteIPAddress(_httpContextAccessor);
@@ -253,9 +253,9 @@ namespace RevenueDataExchange.WebApi.Controllers.v1
 
         [HttpGet("get-all-agencies-revenue")]
         [Authorize(AuthenticationSchemes = "Bearer")] // Authenticated User can use this endpoint
-        [ProducesResponseType(200)]
-        [ProducesResponseType(400)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status400BadRequest)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> GetAllAgenciesRevenueAsync()
         {
             var remoteIP = GetRemoteIPAddress(_httpContextAccessor);
@@ -280,9 +280,9 @@ namespace RevenueDataExchange.WebApi.Controllers.v1
 
         [HttpPost("get-payerId-corporate")]
         [Authorize(AuthenticationSchemes = "Bearer")] // Authenticated User can use this endpoint
-        [ProducesResponseType(200)]
-        [ProducesResponseType(400)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status400BadRequest)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> CreateCorporatePayerAsync(CreateCorporatePayerRequest command)
         {
             if (command == null)
@@ -313,9 +313,9 @@ namespace RevenueDataExchange.WebApi.Controllers.v1
 
         [HttpPost("get-payerId-individual")]
         [Authorize(AuthenticationSchemes = "Bearer")] // Authenticated User can use this endpoint
-        [ProducesResponseType(200)]
-        [ProducesResponseType(400)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status400BadRequest)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> CreateIndividualPayerAsync(CreateIndividualPayerRequest command)
         {
             if (command == null)
@@ -346,9 +346,9 @@ namespace RevenueDataExchange.WebApi.Controllers.v1
 
         [HttpPost("get-payerId-others")]
         [Authorize(AuthenticationSchemes = "Bearer")] // Authenticated User can use this endpoint
-        [ProducesResponseType(200)]
-        [ProducesResponseType(400)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status400BadRequest)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> CreateOthersPayerAsync(CreateOthersPayerRequest command)
         {
             if (command == null)
@@ -378,9 +378,9 @@ namespace RevenueDataExchange.WebApi.Controllers.v1
 
         [HttpGet("get-payerId-details")]
         [Authorize(AuthenticationSchemes = "Bearer")] // Authenticated User can use this endpoint
-        [ProducesResponseType(200)]
-        [ProducesResponseType(400)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status400BadRequest)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> GetPayerIdDetailsAsync(string payerId)
         {
             if (string.IsNullOrEmpty(payerId))
@@ -409,9 +409,9 @@ namespace RevenueDataExchange.WebApi.Controllers.v1
 
         [HttpPost("get-invoiceNo")]
         [Authorize(AuthenticationSchemes = "Bearer")] // Authenticated User can use this endpoint
-        [ProducesResponseType(200)]
-        [ProducesResponseType(400)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status400BadRequest)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> CreateInvoiceAndIssuePaymentCodeAsync(CreateInvoiceRequest request)
         {
             if (request == null)
@@ -464,9 +464,9 @@ namespace RevenueDataExchange.WebApi.Controllers.v1
 
         [HttpGet("get-invoice-details")]
         [Authorize(AuthenticationSchemes = "Bearer")] // Authenticated User can use this endpoint
-        [ProducesResponseType(200)]
-        [ProducesResponseType(400)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status400BadRequest)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> GetIssuedPaymentCodeAsync(string transactionId)
         {
             if (transactionId == null)
@@ -497,9 +497,9 @@ namespace RevenueDataExchange.WebApi.Controllers.v1
 
         [HttpPost("withdraw-invoice")]
         [Authorize(AuthenticationSchemes = "Bearer")] // Authenticated User can use this endpoint
-        [ProducesResponseType(200)]
-        [ProducesResponseType(400)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status400BadRequest)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> WithDrawInvoiceAsync(WithDrawInvoiceRequest request)
         {
             if (request == null)
@@ -530,9 +530,9 @@ namespace RevenueDataExchange.WebApi.Controllers.v1
 
         [HttpPost("validate-invoiceNo")]
         [Authorize(AuthenticationSchemes = "Bearer")] // Authenticated User can use this endpoint
-        [ProducesResponseType(200)]
-        [ProducesResponseType(400)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status400BadRequest)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> ValidateInvoiceByPaymentCodeAsync(ValidateInvoiceRequest request)
         {
             if (request == null)
@@ -591,9 +591,9 @@ namespace RevenueDataExchange.WebApi.Controllers.v1
 
         [HttpPost("download-payments-batch")]
         [Authorize(AuthenticationSchemes = "Bearer")] // Authenticated User can use this endpoint
-        [ProducesResponseType(200)]
-        [ProducesResponseType(400)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status400BadRequest)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> DownloadPaymentsBatchAsync()
         {
             var remoteIP = GetRemoteIPAddress(_httpContextAccessor);
@@ -619,9 +619,9 @@ namespace RevenueDataExchange.WebApi.Controllers.v1
 
         [HttpPost("search-payments")]
         [Authorize(AuthenticationSchemes = "Bearer")] // Authenticated User can use this endpoint
-        [ProducesResponseType(200)]
-        [ProducesResponseType(400)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status400BadRequest)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> SearchPaymentsAsync(SearchPaymentRequest request)
         {
             if (request == null)
@@ -652,9 +652,9 @@ namespace RevenueDataExchange.WebApi.Controllers.v1
 
         [HttpPost("get-all-invoice-details")]
         [Authorize(AuthenticationSchemes = "Bearer")] // Authenticated User can use this endpoint
-        [ProducesResponseType(200)]
-        [ProducesResponseType(400)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status400BadRequest)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> GetAllInvoiceDetailsAsync(GetAllInvoiceDetailsRequest request)
         {
             if (request == null)
@@ -685,9 +685,9 @@ namespace RevenueDataExchange.WebApi.Controllers.v1
 
         [HttpPost("push-road-taxes-collection")]
         [Authorize(AuthenticationSchemes = "Bearer")] // Authenticated User can use this endpoint
-        [ProducesResponseType(200)]
-        [ProducesResponseType(400)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status400BadRequest)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> PushRoadTaxesCollectionsProcessAsync(RoadTaxesRecordCollectionsRequest request)
         {
             if (request == null)
@@ -869,9 +869,9 @@ namespace RevenueDataExchange.WebApi.Controllers.v1
 
         [HttpPost("create-vehicle-ownership-record")]
         [Authorize(AuthenticationSchemes = "Bearer")] // Authenticated User can use this endpoint
-        [ProducesResponseType(200)]
-        [ProducesResponseType(400)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status400BadRequest)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> CreateVehicleOwnershipAsync([FromBody] List<VehicleOwnershipRequest> request)
         {
             if (request == null)
@@ -907,9 +907,9 @@ namespace RevenueDataExchange.WebApi.Controllers.v1
 
         [HttpPost("download-payments-record")]
         [Authorize(AuthenticationSchemes = "Bearer")] // Authenticated User can use this endpoint
-        [ProducesResponseType(200)]
-        [ProducesResponseType(400)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status400BadRequest)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> DownloadAllPaymentsAsync([FromBody] DownloadPaymentsRequest request)
         {
             if (request == null)
@@ -946,9 +946,9 @@ namespace RevenueDataExchange.WebApi.Controllers.v1
 
         [HttpGet("int/get-lists")]
         [ApiKey]
-        [ProducesResponseType(200)]
-        [ProducesResponseType(400)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status400BadRequest)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> GetListAsync()
         {
             var remoteIP = GetRemoteIPAddress(_httpContextAccessor);
@@ -974,9 +974,9 @@ namespace RevenueDataExchange.WebApi.Controllers.v1
 
         [HttpPost("int/initialize-payment")]
         [Authorize(AuthenticationSchemes = "Bearer")] // Authenticated User can use this endpoint
-        [ProducesResponseType(200)]
-        [ProducesResponseType(400)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status400BadRequest)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> PostToPaymentProviderAsync(InitializePayment request)
         {
             if (request == null)
@@ -1007,9 +1007,9 @@ namespace RevenueDataExchange.WebApi.Controllers.v1
 
         [HttpPost("int/initialize-payments")]
         [Authorize(AuthenticationSchemes = "Bearer")] // Authenticated User can use this endpoint
-        [ProducesResponseType(200)]
-        [ProducesResponseType(400)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status400BadRequest)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> PostToPaymentsProviderAsync(InitializePayments request)
         {
             if (request == null)
@@ -1040,9 +1040,9 @@ namespace RevenueDataExchange.WebApi.Controllers.v1
 
         [HttpPost("int/initialize-payment-response")]
         [Authorize(AuthenticationSchemes = "Bearer")] // Authenticated User can use this endpoint
-        [ProducesResponseType(200)]
-        [ProducesResponseType(400)]
-        [ProducesResponseType(500)]
+        [ProducesResponseType(StatusCodes.Status200OK)]
+        [ProducesResponseType(StatusCodes.Status400BadRequest)]
+        [ProducesResponseType(StatusCodes.Status500InternalServerError)]
         public async Task<IActionResult> PostPaymentProviderResponseAsync(InitializePaymentResponse request)
         {
             if (request == null)
@@ -1081,12 +1081,12 @@ namespace RevenueDataExchange.WebApi.Controllers.v1
             }
 
             // Get the headers (Merchant code, secret key, Access key from the header)
-            HttpContext.Request.Headers.TryGetValue("MerchantCode", out StringValues headerMerchantCode1);
-            string headerMerchantCode = headerMerchantCode1.FirstOrDefault()!;
-            HttpContext.Request.Headers.TryGetValue("SecretKey", out StringValues headerSecretKey1);
-            string headerSecretKey = headerSecretKey1.FirstOrDefault()!;
-            HttpContext.Request.Headers.TryGetValue("AccessKey", out StringValues headerAccessKey1);
-            string headerAccessKey = headerAccessKey1.FirstOrDefault()!;
+            HttpContext.Request.Headers.TryGetValue("MerchantCode", out StringValues merchantCodeValues);
+            string headerMerchantCode = merchantCodeValues.FirstOrDefault()!;
+            HttpContext.Request.Headers.TryGetValue("SecretKey", out StringValues secretKeyValues);
+            string headerSecretKey = secretKeyValues.FirstOrDefault()!;
+            HttpContext.Request.Headers.TryGetValue("AccessKey", out StringValues accessKeyValues);
+            string headerAccessKey = accessKeyValues.FirstOrDefault()!;
 
             // Perform validation by calling the ValidateCredentialsAsync Method from _iServiceManager
             var result = await _iServiceManager.ValidateCredentialsAsync(headerMerchantCode, headerSecretKey, headerAccessKey);
