@@ -111,8 +111,7 @@ namespace RevenueDataExchange.WebApi.Helpers
                 using (ICryptoTransform decryptor = aes.CreateDecryptor(aes.Key, aes.IV))
                 {
                     // Throws on bad padding when the key or IV differ from those used to encrypt.
-                    var testing=decryptor.TransformFinalBlock(encryptedData, 0, encryptedData.Length);
-                    return System.Text.Encoding.UTF8.GetString(testing);
+                    return System.Text.Encoding.UTF8.GetString(decryptor.TransformFinalBlock(encryptedData, 0, encryptedData.Length));
                 }
             }
         }
@@ -164,17 +163,13 @@ namespace RevenueDataExchange.WebApi.Helpers
         {
             try
             {
-                var aesRequests = GenerateKeyAndIv();
-                // These are the plain AES key and IV strings; they become encrypted only in the
-                // package below.
-                var encryptedKey = aesRequests.Key;
-                var encryptedIv = aesRequests.Iv;
+                var (aesKey, aesIv) = GenerateKeyAndIv();
 
                 // The package carries the RSA private key alongside the wrapped AES key and IV.
                 AESClientPackage package = new AESClientPackage
                 {
-                    EncryptedAesKey = _rsaEncryption.EncryptString(encryptedKey, publicKey),
-                    EncryptedAesIv =_rsaEncryption.EncryptString(encryptedIv, publicKey),
+                    EncryptedAesKey = _rsaEncryption.EncryptString(aesKey, publicKey),
+                    EncryptedAesIv =_rsaEncryption.EncryptString(aesIv, publicKey),
                     RsaPrivateKey = privateKey,
                     RsaPublicKey = publicKey
                 };
@@ -252,7 +247,7 @@ namespace RevenueDataExchange.WebApi.Helpers
         /// Unwraps the AES key and IV with the Base64 PKCS#1 private key, then AES round-trips a
         /// sample report.
         /// </summary>
-        public SampleEncrption(string encryptedAESKey,string encryptedAESIv, string decryptedKey)
+        public SampleEncrption(string encryptedAESKey,string encryptedAESIv, string privateKey)
         {
             EncryptDecrypt encryptDecrypt = new EncryptDecrypt();
 
@@ -262,8 +257,8 @@ namespace RevenueDataExchange.WebApi.Helpers
             // Throws FormatException if either argument is not valid Base64.
             byte[] encryptedAESKeyBytes = Convert.FromBase64String(encryptedAESKey);
             byte[] encryptedAESIvBytes = Convert.FromBase64String(encryptedAESIv);
-            byte[] decryptedKeyBytes = encryptDecrypt.DecryptWithRsa(encryptedAESKeyBytes, decryptedKey);
-            byte[] decryptedIVBytes = encryptDecrypt.DecryptWithRsa(encryptedAESIvBytes, decryptedKey);
+            byte[] decryptedKeyBytes = encryptDecrypt.DecryptWithRsa(encryptedAESKeyBytes, privateKey);
+            byte[] decryptedIVBytes = encryptDecrypt.DecryptWithRsa(encryptedAESIvBytes, privateKey);
 
             // Key and IV are the RSA-unwrapped bytes; their lengths must be valid for AES or the
             // setters throw.
@@ -334,15 +329,13 @@ namespace RevenueDataExchange.WebApi.Helpers
             /// <summary>
             /// The key string is Base64 of a PKCS#1 RSAPrivateKey structure, not XML.
             /// </summary>
-            public byte[] DecryptWithRsa(byte[] encryptedData, string decryptedKey)
+            public byte[] DecryptWithRsa(byte[] encryptedData, string privateKey)
             {
                 try
                 {
                     using (var rsa = RSA.Create())
                     {
-                        int info;
-                        // info receives the byte count read and is not used further.
-                        rsa.ImportRSAPrivateKey(source: Convert.FromBase64String(decryptedKey), out info);
+                        rsa.ImportRSAPrivateKey(source: Convert.FromBase64String(privateKey), out _);
 
                         // Decrypt the data
                         return rsa.Decrypt(encryptedData, RSAEncryptionPadding.OaepSHA256);
