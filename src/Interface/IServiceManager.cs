@@ -92,7 +92,7 @@ namespace RevenueDataExchange.WebApi.Interface
         Task<Response<ApplicationEncryptionKeyResponse>> RenewSecretKeyAsync(bool renew, string ipAddress, CancellationToken cancellationToken = default);
         Task<Response<NotificationRequest>> ProcessPaymentNotificationAESKeyTestAsync(CollectionReportInput request, string ipAddress);
         Task<Response<List<PaymentSearchResultDto>>> DownloadPaymentBatchAsync(string ipAddress);
-        Task<Response<List<PaymentSearchResultDto>>> SearchPaymentsAsync(string searchparameter, string ipAddress);
+        Task<Response<List<PaymentSearchResultDto>>> SearchPaymentsAsync(string searchParameter, string ipAddress);
         /// <summary>
         /// Returns its own result type rather than a Response wrapper.
         /// </summary>

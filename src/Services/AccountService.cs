@@ -139,7 +139,7 @@ namespace RevenueDataExchange.WebApi.Services
             }
         }
 
-        private static int RandomNumberString()
+        private static int RandomNumber()
         {
             byte[] rndBytes = new byte[64];
             using (RandomNumberGenerator rng = RandomNumberGenerator.Create())
@@ -166,11 +166,9 @@ namespace RevenueDataExchange.WebApi.Services
             };
 
             var tokenHandler = new JwtSecurityTokenHandler();
-            var tokenOptions = tokenHandler.CreateToken(tokenDescriptor);
+            var token = tokenHandler.CreateToken(tokenDescriptor);
 
-            var tokenString = tokenHandler.WriteToken(tokenOptions);
-
-            return tokenString;
+            return tokenHandler.WriteToken(token);
         }
 
         private string GenerateHashPasswordForNewClient(string password = "<default-client-password>")
@@ -182,24 +180,7 @@ namespace RevenueDataExchange.WebApi.Services
             }
 
 
-            string monKpp = EncryptionHelper.HashPassword("<client-password-1>");
-            string monKpp2 = BCrypt.Net.BCrypt.HashPassword("<client-password-2>");
-
-            string monKpp4 = EncryptionHelper.HashPassword("<client-password-2>");
-
-            string monKpp1 = EncryptionHelper.HashPassword("<client-password-3>");
-
-            string crtKpp = EncryptionHelper.HashPassword("<client-password-4>");
-            string swtKpp = EncryptionHelper.HashPassword("<client-password-5>");
-
-            string ipgKpp = EncryptionHelper.HashPassword("<client-password-6>");
-            string mcsKpp = EncryptionHelper.HashPassword("<client-password-7>");
-            string mcsKp2 = EncryptionHelper.HashPassword("<client-password-8>");
-
-            bool ckP = EncryptionHelper.CheckPassword(password, mcsKpp);
-            bool ckP2 = EncryptionHelper.CheckPassword(password, mcsKp2);
-
-            return mcsKp2;
+            return EncryptionHelper.HashPassword("<client-password-8>");
         }
 
 

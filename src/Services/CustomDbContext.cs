@@ -87,7 +87,7 @@ namespace RevenueDataExchange.WebApi.Services
                 {
                     if (String.IsNullOrEmpty(userAccount.IPAddress.Trim()) == false)
                     {
-                        var newAllowedIP = userAccount.IPAddress.ToString().Split(';').ToList();
+                        var newAllowedIP = userAccount.IPAddress.Split(';').ToList();
 
                         var CheckAccessStatus = newAllowedIP.Where(x => x == ipAddress).Count();
 

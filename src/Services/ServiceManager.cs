@@ -185,9 +185,9 @@ namespace RevenueDataExchange.WebApi.Services
                     new DownloadPaymentRequest { PlatFormCode = client.PlatFormCode! }, token));
         }
 
-        public Task<Response<List<PaymentSearchResultDto>>> SearchPaymentsAsync(string searchparameter, string ipAddress)
+        public Task<Response<List<PaymentSearchResultDto>>> SearchPaymentsAsync(string searchParameter, string ipAddress)
         {
-            return PostAsync<SearchPaymentRequest, List<PaymentSearchResultDto>>(ipAddress, AppConstants.SearchPaymentRecordMethod, new SearchPaymentRequest { SearchParameter = searchparameter });
+            return PostAsync<SearchPaymentRequest, List<PaymentSearchResultDto>>(ipAddress, AppConstants.SearchPaymentRecordMethod, new SearchPaymentRequest { SearchParameter = searchParameter });
         }
 
         public Task<Response<DownloadPaymentsResponse>> GetCollectionReportDownloadAsync(DownloadPaymentsRequest request, string ipAddress)

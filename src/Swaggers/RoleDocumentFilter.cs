@@ -10,9 +10,9 @@ namespace RevenueDataExchange.WebApi.Swaggers
 {
     public class RoleDocumentFilter : IDocumentFilter
     {
-        private readonly Microsoft.AspNetCore.Http.IHttpContextAccessor _httpContextAccessor;
+        private readonly IHttpContextAccessor _httpContextAccessor;
 
-        public RoleDocumentFilter(Microsoft.AspNetCore.Http.IHttpContextAccessor httpContextAccessor)
+        public RoleDocumentFilter(IHttpContextAccessor httpContextAccessor)
         {
             _httpContextAccessor = httpContextAccessor;
         }
